@@ -1,0 +1,11 @@
+namespace Common.Connection {
+
+    /// <summary>
+    /// Kinds of datapile operation, matching the three transaction methods.
+    /// </summary>
+    public enum DatapileOperation
+    {
+        INSERT, LOOKUP, ENSURE
+    }
+
+}

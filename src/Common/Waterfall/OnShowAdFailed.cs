@@ -1,0 +1,8 @@
+namespace Common.Waterfall {
+
+    /// <summary>
+    /// Called when no ad could be shown.
+    /// </summary>
+    public delegate void OnShowAdFailed();
+
+}

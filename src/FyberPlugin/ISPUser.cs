@@ -1,0 +1,64 @@
+namespace FyberPlugin
+{
+    /// <summary>
+    /// User profile values passed to the Fyber ad network for targeting.
+    /// </summary>
+    public enum UserGender
+    {
+        male,
+        female,
+        other
+    }
+
+    public enum UserMaritalStatus
+    {
+        single,
+        relationship,
+        married,
+        divorced,
+        engaged
+    }
+
+    public enum UserSexualOrientation
+    {
+        straight,
+        bisexual,
+        gay,
+        unknown
+    }
+
+    public enum UserEthnicity
+    {
+        asian,
+        black,
+        hispanic,
+        indian,
+        middle_eastern,
+        native_american,
+        pacific_islander,
+        white,
+        other
+    }
+
+    public enum UserEducation
+    {
+        other,
+        none,
+        high_school,
+        in_college,
+        some_college,
+        associates,
+        bachelors,
+        masters,
+        doctorate
+    }
+
+    /// <summary>
+    /// Network type of the user's connection.
+    /// </summary>
+    public enum UserConnection
+    {
+        wifi,
+        three_g
+    }
+}

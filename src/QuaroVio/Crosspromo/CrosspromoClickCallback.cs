@@ -1,0 +1,8 @@
+namespace QuaroVio.Crosspromo {
+
+    /// <summary>
+    /// Called when the user clicks a cross-promotion.
+    /// </summary>
+    public delegate void CrosspromoClickCallback();
+
+}

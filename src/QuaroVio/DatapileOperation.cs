@@ -1,0 +1,11 @@
+namespace QuaroVio {
+
+    /// <summary>
+    /// Kinds of datapile operation, matching the three transaction methods.
+    /// </summary>
+    public enum DatapileOperation
+    {
+        INSERT, LOOKUP, ENSURE
+    }
+
+}

@@ -1,0 +1,12 @@
+namespace QuaroVio {
+
+    /// <summary>
+    /// Source of datapile transactions.
+    /// </summary>
+    public interface IDatapile
+    {
+
+        IDatapileTransaction transaction();
+
+    }
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+namespace QuaroVio
+{
+
+    /// <summary>
+    /// Each call returns a reference to a row identified by the given column values; commit ends
+    /// the transaction.
+    /// </summary>
+    public interface IDatapileTransaction {
+
+        DatapileIdRef lookup(string schema, string table, Dictionary<string, object> dictionary);
+
+        DatapileIdRef insert(string schema, string table, Dictionary<string, object> dictionary);
+
+        DatapileIdRef ensure(string schema, string table, Dictionary<string, object> dictionary);
+
+        void commit();
+
+    }
+
+}
