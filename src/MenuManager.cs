@@ -282,6 +282,8 @@ public class MenuManager : MonoBehaviour
                 if (Input.GetKeyDown(KeyCode.Escape))
                 {
                     PausePressed();
+                    // Resumed: the game screen's Escape below must not pause again this frame.
+                    return;
                 }
             }
             if (!_LoadScreen.activeSelf)
@@ -916,7 +918,7 @@ public class MenuManager : MonoBehaviour
     {
         bool setOn = _MusicAudioSource.mute;
         SetMusic(setOn);
-        int musicOff = _MusicAudioSource.volume > 0.5f ? 1 : 0;
+        int musicOff = setOn ? 1 : 0;
 
         PlayerPrefs.SetInt("MusicVolume", musicOff);
 
@@ -969,6 +971,7 @@ public class MenuManager : MonoBehaviour
     #region Shop Methods
     public void ShowShop()
     {
+        _ShopPopup.SetActive(true);
     }
     public void HideShop()
     {
@@ -1071,7 +1074,7 @@ public class MenuManager : MonoBehaviour
     #region Advertisement
     void ShowBanner()
     {
-        if (Manager.Get<ModelManager>().globalBanner.HasToShowGlobalBanner())
+        if (!_FullGame && Manager.Get<ModelManager>().globalBanner.HasToShowGlobalBanner())
         {
             // Any current banner is hidden before a new one is requested.
             AdWaterfall.get.HideBanner();
@@ -1084,8 +1087,9 @@ public class MenuManager : MonoBehaviour
     }
     public void ShowAd()
     {
-        // Interstitials are shown only when the ad rules allow them for the "common" context.
-        if (Manager.Get<ModelManager>().adRequirements.HasToShowAdForContext("common"))
+        // Interstitials are shown only to players without the full version, and only when the ad
+        // rules allow them for the "common" context.
+        if (!_FullGame && Manager.Get<ModelManager>().adRequirements.HasToShowAdForContext("common"))
         {
             AdWaterfall.get.ShowInterstitialAd("Common");
         }
@@ -1170,7 +1174,7 @@ public class MenuManager : MonoBehaviour
         _AccelSteringIco.SetActive(accelStering);
         _TapSteeringIco.SetActive(!accelStering);
 
-        if (!accelStering)
+        if (accelStering)
         {
             foreach (var item in _SteringButtons)
             {
