@@ -79,7 +79,7 @@ public static class GameScene
 
     static GameObject Make(string name, Transform parent = null, bool active = true)
     {
-        var go = new GameObject(name, typeof(RectTransform));
+        var go = new GameObject(name);
         go.transform.parent = parent;
         go.SetActive(active);
         return go;
@@ -157,9 +157,11 @@ public static class GameScene
     /// </summary>
     static MenuManager.SteeringButton Steering(string name, GameObject screen, Vector2 anchorTap, Vector2 anchorAccel)
     {
+        var button = new GameObject(name, typeof(RectTransform));
+        button.transform.parent = screen.transform;
         return new MenuManager.SteeringButton
         {
-            Rect = (RectTransform)Make(name, screen.transform).transform,
+            Rect = (RectTransform)button.transform,
             AnchorTap = anchorTap,
             AnchorAccel = anchorAccel,
             PositionTap = new Vector3(anchorTap.x == 0 ? 100 : -100, 100, 0),

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace Common.Behaviours
 {
     /// <summary>
-    /// Developer mode, switched on from a hidden button in the scene. Activation happens once and
-    /// runs every callback added before or after it.
+    /// Developer mode, switched on once from a hidden button in the scene; activation runs the
+    /// callbacks added to it.
     /// </summary>
     public class DeveloperModeBehaviour : MonoBehaviour
     {
@@ -22,10 +22,6 @@ namespace Common.Behaviours
         public void AddOnActivatedCallback(Action callback)
         {
             _OnActivated += callback;
-            if (_Activated)
-            {
-                callback();
-            }
         }
 
         /// <summary>
