@@ -49,6 +49,13 @@ namespace UnityEngine
         {
             this.name = name;
             transform = Attach(Array.IndexOf(components, typeof(RectTransform)) < 0 ? new Transform() : new RectTransform());
+            foreach (Type type in components)
+            {
+                if (type != typeof(RectTransform))
+                {
+                    Attach((Component)Activator.CreateInstance(type, true));
+                }
+            }
             Host.Enter(this);
         }
 
