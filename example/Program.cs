@@ -31,8 +31,7 @@ public static class Program
         {
             Application.internetReachability = NetworkReachability.NotReachable;
         }
-        Menu = GameScene.Load(PrefsFile);
-        Wait(0.1f);
+        Load(PrefsFile);
         Console.Write(Describe());
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -46,6 +45,15 @@ public static class Program
         }
         // As Unity does on quit.
         PlayerPrefs.Save();
+    }
+
+    /// <summary>
+    /// Builds and loads the scene, and runs its first frames.
+    /// </summary>
+    public static void Load(string prefsFile)
+    {
+        Menu = GameScene.Load(prefsFile);
+        Wait(0.1f);
     }
 
     /// <summary>

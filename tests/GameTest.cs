@@ -27,8 +27,7 @@ public abstract class GameTest
         MenuManager.firstGame = true;
         AdWaterfall.get._Requests.Clear();
         AdWaterfall.get._BannerShown = false;
-        Program.Menu = GameScene.Load(prefsFile);
-        Program.Wait(0.1f);
+        Program.Load(prefsFile);
     }
 
     protected static void Run(params string[] commands)
