@@ -301,11 +301,11 @@ public class MenuManager : MonoBehaviour
                         int dist = Mathf.RoundToInt(VehicleController.Instance._Transform.position.x);
                         if (dist > _Distance)
                         {
+                            bool passed200 = dist / 200 > _Distance / 200;
                             _Distance = dist;
-                            // A coin is paid only when a new best distance lands exactly on a
-                            // multiple of 200. Going from 199 to 200 pays one coin, but going from
-                            // 199 to 201 in one frame pays nothing.
-                            if (_Distance % 200 == 0)
+                            // A coin is paid when a new best distance reaches or passes a multiple
+                            // of 200, so going from 199 to 201 in one frame pays one coin too.
+                            if (passed200)
                             {
                                 AddCoin();
                             }
@@ -1033,15 +1033,18 @@ public class MenuManager : MonoBehaviour
         
         AdWaterfall.get.ShowRewardedAd("Rewarded", success => 
         {
-
+            // The coins are paid only for an ad watched to the end.
+            if (success)
+            {
+                AddCoin(_CoinsFromAd);
+                _RewardedCoinsAnimator.SetTrigger("Show");
+                if (_CrashedScreen.activeSelf)
+                {
+                    _CrashedCoinsLabel.text = "" + _CoinsCollected;
+                }
+            }
         });
         _Popup.SetActive(false);
-        AddCoin(_CoinsFromAd);
-        _RewardedCoinsAnimator.SetTrigger("Show");
-        if (_CrashedScreen.activeSelf)
-        {
-            _CrashedCoinsLabel.text = "" + _CoinsCollected;
-        }
     }
 
     #region Sound Settings

@@ -144,6 +144,8 @@ public class WeaponController : MonoBehaviour
 
     void OnPointerDownDelegate(PointerEventData data)
     {
+        // A second press before the release stops the earlier fire, so one release ends it all.
+        if(ShotingCoroutine!=null) StopCoroutine(ShotingCoroutine);
         ShotingCoroutine = Shoting();
         StartCoroutine(ShotingCoroutine);
     }

@@ -27,6 +27,7 @@ public abstract class GameTest
         MenuManager.firstGame = true;
         AdWaterfall.get._Requests.Clear();
         AdWaterfall.get._BannerShown = false;
+        AdWaterfall.get._RewardedWatched = false;
         Program.Load(prefsFile);
     }
 

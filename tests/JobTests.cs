@@ -247,6 +247,9 @@ public class JobTests : GameTest
         Crash();
         int coins = Menu._Coins, collected = Menu._CoinsCollected;
         Run("ShowRewardAd");
+        Assert.Equal(coins, Menu._Coins);
+        AdWaterfall.get._RewardedWatched = true;
+        Run("ShowRewardAd");
         Assert.Equal(coins + 50, Menu._Coins);
         Assert.Equal("Show", Menu._RewardedCoinsAnimator.lastRequest);
         Assert.Equal((collected + 50).ToString(), Menu._CrashedCoinsLabel.text);

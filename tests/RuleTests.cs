@@ -23,7 +23,7 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void ACoinIsPaidOnlyAtAnExactMultipleOf200()
+    public void ACoinIsPaidAtEachMultipleOf200ReachedOrPassed()
     {
         Round();
         Vehicle._CanControl = false;
@@ -33,7 +33,7 @@ public class RuleTests : GameTest
             Vehicle._Transform.position = new Vector3(x, 0, 5);
             Program.Wait(0.04f);
         }
-        Assert.Equal(coins + 1, Menu._Coins);
+        Assert.Equal(coins + 2, Menu._Coins);
     }
 
     [Fact]
@@ -106,9 +106,15 @@ public class RuleTests : GameTest
         Assert.True(zombie.gameObject.activeSelf);
         zombie.GetAmmoDamage(1);
         Assert.False(zombie.gameObject.activeSelf);
+        zombie.gameObject.SetActive(true);
+        zombie.GetAmmoDamage(1);
+        Assert.True(zombie.gameObject.activeSelf);
         int coins = Menu._Coins;
-        Item("Coin").GetAmmoDamage(1);
-        Assert.Equal(coins + 7, Menu._Coins);
+        var coin = Item("Coin");
+        coin.GetAmmoDamage(1);
+        coin.gameObject.SetActive(true);
+        coin.GetAmmoDamage(1);
+        Assert.Equal(coins + 14, Menu._Coins);
     }
 
     [Fact]

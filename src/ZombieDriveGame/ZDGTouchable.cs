@@ -49,8 +49,14 @@ namespace ZombieDriveGame
 		public bool _AreaExpolsion;
 
 		public int _HP = 2;
+		private int _StartHP;
 
 		private Transform[] _Children;
+
+		void Awake()
+		{
+			_StartHP = _HP;
+		}
 
 		void Start()
 		{
@@ -88,6 +94,8 @@ namespace ZombieDriveGame
 			}
 
 			_Triggered = false;
+			// A reused object takes ammo damage from its full HP again.
+			_HP = _StartHP;
 		}
 
 
@@ -152,6 +160,8 @@ namespace ZombieDriveGame
 
 				if(_AreaExpolsion)
 				{
+					// Set first, so that the explosion does not find and explode this object again.
+					_Triggered = true;
 					ProcessExplosion();
 				}
 
@@ -228,12 +238,12 @@ namespace ZombieDriveGame
 
 			if(_HP <= 0)
 			{
-				if(_CoinsToAdd > 0)
+				// "Insta" objects ignore ammo, so a shot "Insta" coin object pays nothing.
+				if(_CoinsToAdd > 0 && !gameObject.name.Contains("Insta"))
 				{
 					// Shooting a coin object pays two more coins than touching it, for example 5
 					// becomes 7.
-					_CoinsToAdd += 2;
-					MenuManager.Instance.AddCoin(_CoinsToAdd, false);
+					MenuManager.Instance.AddCoin(_CoinsToAdd + 2, false);
 				}
 				GetExplosion(); //взрыв объекта на сцене
 			}

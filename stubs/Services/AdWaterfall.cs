@@ -1,5 +1,6 @@
 // Stands in for the maker's ad waterfall (the ad networks). It shows nothing: it keeps whether a
-// banner is up, logs each request with its type, and reports a rewarded ad as not watched.
+// banner is up, logs each request with its type, and reports a rewarded ad as not watched unless
+// a test sets _RewardedWatched.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,6 +14,7 @@ namespace Common.Waterfall
 
         public bool _BannerShown;
         public readonly List<AdWaterfallType> _Requests = new List<AdWaterfallType>();
+        public bool _RewardedWatched;
 
         public void ShowBanner(string placement)
         {
@@ -33,7 +35,7 @@ namespace Common.Waterfall
         public void ShowRewardedAd(string placement, OnShowRewardedAdCompleted onCompleted)
         {
             Request(AdWaterfallType.REWARDED, placement);
-            onCompleted?.Invoke(false);
+            onCompleted?.Invoke(_RewardedWatched);
         }
 
         private void Request(AdWaterfallType type, string placement)
