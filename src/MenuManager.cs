@@ -199,7 +199,7 @@ public class MenuManager : MonoBehaviour
         // screen sets the chosen one.
         GameObject go = Instantiate(_VehiclePrefabs[UnityEngine.Random.Range(0, _VehiclePrefabs.Length)],
                                        new Vector3(0, 0, 0),
-                                       Quaternion.Euler(0, 90, 0)) as GameObject;
+                                       Quaternion.Euler(0, 90, 0));
 
         //SetSound
         SetSound(PlayerPrefs.GetInt("SoundVolume", 1) == 1);
@@ -274,7 +274,7 @@ public class MenuManager : MonoBehaviour
             {
                 if (Input.GetKeyDown(KeyCode.Escape))
                 {
-                    _Popup.gameObject.GetComponent<Animator>().Play("Popup Disappear");
+                    _Popup.GetComponent<Animator>().Play("Popup Disappear");
                 }
             }
             if (_PausedScreen.activeSelf)
@@ -521,7 +521,7 @@ public class MenuManager : MonoBehaviour
             yield return new WaitForSeconds(1);
             GameObject go = Instantiate(level,
                                        Vector3.zero,
-                                       Quaternion.identity) as GameObject;
+                                       Quaternion.identity);
             _Overlay.CrossFadeAlpha(0.01f, 1.0f, false);
 
         }
@@ -608,7 +608,7 @@ public class MenuManager : MonoBehaviour
         }
         GameObject go = Instantiate(_VehiclePrefabs[_VehiclePrefabIndex],
                                     new Vector3(0, 0, 0),
-                                    Quaternion.Euler(0, 90, 0)) as GameObject;
+                                    Quaternion.Euler(0, 90, 0));
         // The price is read from the spawned vehicle's controller, so each prefab must carry a
         // VehicleController.
         _Cost = go.GetComponent<VehicleController>()._Cost;

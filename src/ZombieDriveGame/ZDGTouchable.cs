@@ -253,7 +253,7 @@ namespace ZombieDriveGame
 		{
 			if(touchEffect)
 			{
-				Transform effect = (Transform)Instantiate(touchEffect, transform.position, transform.rotation);
+				Transform effect = Instantiate(touchEffect, transform.position, transform.rotation);
 				effect.localScale *= 1.5f;
 
 				if(_AreaExpolsion)
