@@ -197,9 +197,9 @@ public class MenuManager : MonoBehaviour
 
         // Spawns a random vehicle in Awake so that something is on display before the character
         // screen sets the chosen one.
-        GameObject go = Instantiate(_VehiclePrefabs[UnityEngine.Random.Range(0, _VehiclePrefabs.Length)],
-                                       new Vector3(0, 0, 0),
-                                       Quaternion.Euler(0, 90, 0));
+        Instantiate(_VehiclePrefabs[UnityEngine.Random.Range(0, _VehiclePrefabs.Length)],
+                    new Vector3(0, 0, 0),
+                    Quaternion.Euler(0, 90, 0));
 
         //SetSound
         SetSound(PlayerPrefs.GetInt("SoundVolume", 1) == 1);
@@ -519,9 +519,9 @@ public class MenuManager : MonoBehaviour
             GameObject level = Resources.Load(levelName) as GameObject;
 
             yield return new WaitForSeconds(1);
-            GameObject go = Instantiate(level,
-                                       Vector3.zero,
-                                       Quaternion.identity);
+            Instantiate(level,
+                        Vector3.zero,
+                        Quaternion.identity);
             _Overlay.CrossFadeAlpha(0.01f, 1.0f, false);
 
         }
@@ -741,7 +741,6 @@ public class MenuManager : MonoBehaviour
         // falls below 0.3. WaitForSeconds uses scaled time, so this 0.2-second wait is stretched.
         Time.timeScale = 0.8f;
         yield return new WaitForSeconds(0.2f);
-        float fov = Camera.main.fieldOfView;
         while (Time.timeScale > 0.3f)
         {
             Time.timeScale -= Time.deltaTime * 0.5f;
@@ -910,17 +909,15 @@ public class MenuManager : MonoBehaviour
         // Sound counts as on only at a listener volume of exactly 1. Any other value turns it on.
         bool setOn = AudioListener.volume != 1;
         SetSound(setOn);
-        int soundOff = AudioListener.volume > 0.5f ? 1 : 0;
-        PlayerPrefs.SetInt("SoundVolume", soundOff);
+        PlayerPrefs.SetInt("SoundVolume", AudioListener.volume > 0.5f ? 1 : 0);
     }
 
     public void MusicButton()
     {
         bool setOn = _MusicAudioSource.mute;
         SetMusic(setOn);
-        int musicOff = setOn ? 1 : 0;
 
-        PlayerPrefs.SetInt("MusicVolume", musicOff);
+        PlayerPrefs.SetInt("MusicVolume", setOn ? 1 : 0);
 
     }
     public void PlayButtonSound()
@@ -1165,8 +1162,7 @@ public class MenuManager : MonoBehaviour
     {
         accelStering = !accelStering;
         // Saved as 1 for tilt and 0 for tap, matching the read in Awake.
-        int i = accelStering ? 1 : 0;
-        PlayerPrefs.SetInt("Steering", i);
+        PlayerPrefs.SetInt("Steering", accelStering ? 1 : 0);
         PlayerPrefs.Save();
 
         SetSteering();

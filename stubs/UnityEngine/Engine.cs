@@ -125,8 +125,6 @@ namespace UnityEngine
 
     public class Camera : Component
     {
-        public float fieldOfView = 60;
-
         public static Camera main => GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>();
     }
 
