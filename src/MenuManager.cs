@@ -198,7 +198,7 @@ public class MenuManager : MonoBehaviour
         // Spawns a random vehicle in Awake so that something is on display before the character
         // screen sets the chosen one.
         Instantiate(_VehiclePrefabs[UnityEngine.Random.Range(0, _VehiclePrefabs.Length)],
-                    new Vector3(0, 0, 0),
+                    Vector3.zero,
                     Quaternion.Euler(0, 90, 0));
 
         //SetSound
@@ -607,7 +607,7 @@ public class MenuManager : MonoBehaviour
             _VehiclePrefabIndex = 0;
         }
         GameObject go = Instantiate(_VehiclePrefabs[_VehiclePrefabIndex],
-                                    new Vector3(0, 0, 0),
+                                    Vector3.zero,
                                     Quaternion.Euler(0, 90, 0));
         // The price is read from the spawned vehicle's controller, so each prefab must carry a
         // VehicleController.
