@@ -167,14 +167,14 @@ namespace ZombieDriveGame
 
 			}
 
-			DisableWitchChilderns();
+			DisableWithChildren();
 		}
 
 		void ProcessSink()
 		{
 			VehicleController.Instance.Burn(_BurnTime);
 			VehicleController.Instance.Sink();
-			DisableWitchChilderns();
+			DisableWithChildren();
 
 		}
 
@@ -186,12 +186,12 @@ namespace ZombieDriveGame
 
 			foreach(Collider col in cols)
 			{
-				ZDGTouchable tou = col.gameObject.GetComponent<ZDGTouchable>();
-				if(tou != null)
+				ZDGTouchable touchable = col.gameObject.GetComponent<ZDGTouchable>();
+				if(touchable != null)
 				{
 					// Neighbours set their triggered flag before exploding, so chains stop at
 					// objects already hit and cannot recurse forever.
-					tou.GetExplosion();
+					touchable.GetExplosion();
 				}
 			}
 
@@ -217,7 +217,7 @@ namespace ZombieDriveGame
 				ProcessExplosion();
 			}
 
-			DisableWitchChilderns();
+			DisableWithChildren();
 
 		}
 
@@ -279,7 +279,7 @@ namespace ZombieDriveGame
 		}
 
 
-		void DisableWitchChilderns()
+		void DisableWithChildren()
 		{
 			// Set before the children are disabled so that re-entrant explosion calls return
 			// early.
